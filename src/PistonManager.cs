@@ -93,7 +93,7 @@ public class PistonManager : Singleton<PistonManager>
         // Pushes are ignored while the models animator is in a transition on its base layer.
         if (!Singleton<ConfigurationManager>.Instance.modelsAnimator.IsInTransition(0))
         {
-            PushLevel = PushLevel + 1f;
+            PushLevel = _desiredNormalPush * MAX_PUSH_LEVEL + 1f;
         }
 
     }
