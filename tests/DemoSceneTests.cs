@@ -12,8 +12,8 @@ public class Probe : Singleton<Probe> { }
 
 public class PersistentProbe : SingletonPersistent<PersistentProbe> { }
 
-// A test a job of shared/JOBS.md, through the example's scene and commands.
-public class JobTests
+// Each test runs through the example's scene and commands.
+public class DemoSceneTests
 {
     private static DemoScene Begin()
     {
